@@ -5,6 +5,7 @@ using Vellalia.eSankey.Installer.Bootstrap.Licensing;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Vellalia.eSankey.Installer.Bootstrap.Properties;
 using Vellalia.eSankey.Installer.Bootstrap.Services;
+using IBootstrapperEngine = Vellalia.eSankey.Installer.Bootstrap.Services.IBootstrapperEngine;
 
 namespace Vellalia.eSankey.Installer.Bootstrap
 {

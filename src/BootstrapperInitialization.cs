@@ -5,10 +5,12 @@ using Vellalia.eSankey.Installer.Bootstrap.PassiveInstallation;
 using Vellalia.eSankey.Installer.Bootstrap.Services;
 using Vellalia.eSankey.Installer.Bootstrap.SilentInstallation;
 using Vellalia.eSankey.Installer.Bootstrap.StateMachine;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
+using Unity.Lifetime;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using System.Windows.Threading;
+using IBootstrapperEngine = Vellalia.eSankey.Installer.Bootstrap.Services.IBootstrapperEngine;
 
 namespace Vellalia.eSankey.Installer.Bootstrap
 {
@@ -59,7 +61,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap
             if (m_Instance == null)
                 m_Instance = new BootstrapperInitialization(bootstrapperApp, engine, dispatcher);
 
-            return ServiceLocator.Current.GetInstance<BootstrapperEngine>();
+            return ServiceLocator.Current.GetInstance<IBootstrapperEngine>();
         }
 
         public UnityContainer Container { get; }

@@ -10,15 +10,18 @@ using Vellalia.eSankey.Installer.Bootstrap.Helper;
 using Vellalia.eSankey.Installer.Bootstrap.Properties;
 using Vellalia.eSankey.Installer.Bootstrap.Services;
 using Vellalia.eSankey.Installer.Bootstrap.Views;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using MessageBox = System.Windows.MessageBox;
+
+[assembly: BootstrapperApplication(typeof(Vellalia.eSankey.Installer.Bootstrap.Startup))]
 
 namespace Vellalia.eSankey.Installer.Bootstrap
 {
 	public class Startup : BootstrapperApplication, IBootstrapperApp
 	{
         private Window m_Shell;
+        private LaunchAction? m_Action;
         private static Dispatcher m_Dispatcher;
         public static Dispatcher Dispatcher
         {
@@ -97,7 +100,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap
             }
             else
             {
-                ServiceLocator.Current.GetInstance<InstallDetectionService>()
+                ServiceLocator.Current.GetInstance<IInstallDetectionService>()
                     .Detect();
 
                 if ((Command.Display == Display.Passive) || (Command.Display == Display.Full))
@@ -119,12 +122,23 @@ namespace Vellalia.eSankey.Installer.Bootstrap
 
         public LaunchAction Action
         {
-            get { return Command.Action; }
+            get { return m_Action ?? Command.Action; }
+            set { m_Action = value; }
         }
 
         public Display Display
         {
             get { return Command.Display; }
+        }
+
+        public Window MainWindow
+        {
+            get { return m_Shell; }
+        }
+
+        public Dispatcher MainWindowDispatcher
+        {
+            get { return m_Dispatcher; }
         }
 
         public void CloseUserInterface()

@@ -7,6 +7,7 @@ using Vellalia.eSankey.Installer.Bootstrap.StateMachine;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using LaunchAction = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LaunchAction;
 using Result = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Result;
+using IBootstrapperEngine = Vellalia.eSankey.Installer.Bootstrap.Services.IBootstrapperEngine;
 
 namespace Vellalia.eSankey.Installer.Bootstrap.FullInstallation
 {

@@ -4,6 +4,7 @@ using Vellalia.eSankey.Installer.Bootstrap.Properties;
 using Vellalia.eSankey.Installer.Bootstrap.Services;
 using Vellalia.eSankey.Installer.Bootstrap.StateMachine;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using IBootstrapperEngine = Vellalia.eSankey.Installer.Bootstrap.Services.IBootstrapperEngine;
 
 namespace Vellalia.eSankey.Installer.Bootstrap.PassiveInstallation
 {

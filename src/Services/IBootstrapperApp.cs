@@ -19,7 +19,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
 
         event EventHandler<DetectPackageCompleteEventArgs> DetectPackageComplete;
 
-        event EventHandler<PlanBeginEventArgs> PlanPackageBegin;
+        event EventHandler<PlanPackageBeginEventArgs> PlanPackageBegin;
 
         event EventHandler<DetectRelatedBundleEventArgs> DetectRelatedBundle;
 
@@ -29,13 +29,25 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
 
         event EventHandler<ApplyBeginEventArgs> ApplyBegin;
 
-        event EventHandler<ApplyCompleteEventArgs> ApplyPackageComplete;
+        event EventHandler<ApplyCompleteEventArgs> ApplyComplete;
 
-        event EventHandler<Microsoft.Tools.WindowsInstallerXml.Bootstrapper.DispatcherExceptionEventArgs> Error;
+        event EventHandler<ErrorEventArgs> Error;
+
+        event EventHandler<ExecuteFilesInUseEventArgs> ExecuteFilesInUse;
+
+        event EventHandler<CacheAcquireProgressEventArgs> CacheAcquireProgress;
+
+        event EventHandler<ProgressEventArgs> Progress;
+
+        event EventHandler<ExecuteProgressEventArgs> ExecuteProgress;
+
+        event EventHandler<ExecuteBeginEventArgs> ExecuteBegin;
 
         void ShutdownEngine();
 
-        bool HasFriendlyName(string displayName);
+        void CloseUserInterface();
+
+        MessageBoxResult DisplayMessageBox(string message, string title, MessageBoxButton button, MessageBoxImage image);
 
         Window MainWindow { get; }
 

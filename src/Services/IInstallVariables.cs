@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 namespace Vellalia.eSankey.Installer.Bootstrap.Services
@@ -12,5 +13,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
         bool DeauthenticateLicense { get; set; }
 
         string LicenseKey { get; set; }
+
+        Version Version { get; }
     }
 }

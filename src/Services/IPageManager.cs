@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 
 namespace Vellalia.eSankey.Installer.Bootstrap.Services
@@ -8,6 +9,11 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
     /// </summary>
     public interface IPageManager
     {
+        /// <summary>
+        /// Raised after the content page has changed.
+        /// </summary>
+        event EventHandler<SwitchedContentPageEventArgs> SwitchedContentPage;
+
         /// <summary>
         /// Gets the content page.
         /// </summary>

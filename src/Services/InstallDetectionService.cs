@@ -9,7 +9,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
             bool isInstalled,
             bool downgrading,
             int detectStatus,
-            MsiResult msiResult
+            Bootstrap.MsiResult msiResult
         )
         {
             IsInstalled = isInstalled;
@@ -24,7 +24,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
 
         public int DetectStatus { get; }
 
-        public MsiResult MsiResult { get; }
+        public Bootstrap.MsiResult MsiResult { get; }
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
 
         private void App_DetectComplete(object sender, DetectCompleteEventArgs e)
         {
-            var result = MsiResult.FromStatusCode(e.Status);
+            var result = Bootstrap.MsiResult.FromStatusCode(e.Status);
             var args = new InstallationStateDetectedEventArgs(m_IsInstalled, m_Downgrading, e.Status, result);
 
             RaiseInstallationStateDetected(args);

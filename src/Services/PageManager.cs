@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Vellalia.eSankey.Installer.Bootstrap.Helper;
 using Vellalia.eSankey.Installer.Bootstrap.Views;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Vellalia.eSankey.Installer.Bootstrap.Services
 {
