@@ -53,13 +53,14 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
 
         public static MsiResult FromStatusCode(int status)
         {
-            // These two Win32 codes are successes that also request a reboot.
+            // These two Win32 codes are successes that also request a reboot; any other code but 0
+            // is a failure.
             var shouldRestart = status is (int)Win32Error.ERROR_SUCCESS_REBOOT_REQUIRED or
                 (int)Win32Error.ERROR_SUCCESS_REBOOT_INITIATED;
 
             return new MsiResult(
                 status,
-                HResult.Succeeded(status),
+                status == 0 || shouldRestart,
                 shouldRestart
                     ? MsiResultType.SuccessRestartRequired
                     : MsiResultType.Success,

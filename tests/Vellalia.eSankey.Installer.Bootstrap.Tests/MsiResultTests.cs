@@ -53,5 +53,14 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Tests
             Assert.Equal(status, result.FinalResult);
             Assert.False(result.HasErrorMessage());
         }
+
+        [Theory]
+        [InlineData(0, true)]
+        [InlineData(3010, true)]
+        [InlineData(1603, false)]
+        public void AServicesResultSucceedsOnlyForSuccessAndRebootCodes(int status, bool succeeded)
+        {
+            Assert.Equal(succeeded, Services.MsiResult.FromStatusCode(status).Succeeded);
+        }
     }
 }
