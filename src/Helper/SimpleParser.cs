@@ -56,8 +56,8 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Helper
                 var tagEndIndex = text.IndexOf(">", startIndex + 1, StringComparison.InvariantCulture);
 
                 // This skips a '<' with no later '>'. When '<' is not found at all, startIndex is
-                // -1, and the while condition stops the loop.
-                if (startIndex >= tagEndIndex) continue;
+                // -1, nothing before a '>' is taken as a tag, and the while condition stops the loop.
+                if (startIndex < 0 || startIndex >= tagEndIndex) continue;
                
                 // Names are compared without case. For example, <Key>x</KEY> yields the name
                 // "key".
