@@ -62,11 +62,15 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
 
             m_IsDetecting = true;
 
-            // Handlers are added on each detection and never removed, so a second Detect call
-            // after completion subscribes them again.
+            // Handlers are removed before they are added, so a second Detect call after completion
+            // does not subscribe them twice.
+            m_Application.DetectRelatedBundle -= App_DetectRelatedBundle;
             m_Application.DetectRelatedBundle += App_DetectRelatedBundle;
+            m_Application.DetectBegin -= App_DetectBegin;
             m_Application.DetectBegin += App_DetectBegin;
+            m_Application.DetectComplete -= App_DetectComplete;
             m_Application.DetectComplete += App_DetectComplete;
+            m_Application.PlanRelatedBundle -= AppPlanRelatedBundle;
             m_Application.PlanRelatedBundle += AppPlanRelatedBundle;
 
             m_Engine.Detect();
