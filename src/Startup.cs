@@ -185,7 +185,14 @@ namespace Vellalia.eSankey.Installer.Bootstrap
                 const string idPrefix = "/langId=";
                 if (arg.StartsWith(idPrefix, StringComparison.InvariantCultureIgnoreCase) && Int32.TryParse(arg.Substring(idPrefix.Length), out langId))
                 {
-                    return langId;
+                    try
+                    {
+                        return CultureInfo.GetCultureInfo(langId).LCID;
+                    }
+                    catch (CultureNotFoundException)
+                    {
+                        // Not a known culture id, so it counts as no valid /langId= argument.
+                    }
                 }
             }
 
