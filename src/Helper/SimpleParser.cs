@@ -30,7 +30,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Helper
             text = text.Trim();
             do
             {
-                text = ProcessString2(result, text);
+                text = TakeFirstElement(result, text);
             } while (text.Length > 0);
 
             return result;
@@ -41,7 +41,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Helper
         /// itself, and returns the rest. If no element is found, the whole text becomes one plain
         /// node and an empty string is returned.
         /// </summary>
-        private static string ProcessString2(List<SimpleNode> list, string text)
+        private static string TakeFirstElement(List<SimpleNode> list, string text)
         {
             var name = string.Empty;
             var content = string.Empty;
