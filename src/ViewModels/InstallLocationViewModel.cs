@@ -1,6 +1,6 @@
 using Vellalia.eSankey.Installer.Bootstrap.Helper;
 using Vellalia.eSankey.Installer.Bootstrap.Services;
-using InputK = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 
 // ReSharper disable once CheckNamespace
 
@@ -64,11 +64,11 @@ namespace Vellalia.eSankey.Installer.Bootstrap.ViewModels
 
         private void Browse()
         {
-            using (var dialog = new InputK.FolderBrowserDialog())
+            using (var dialog = new WinForms.FolderBrowserDialog())
             {
                 // The dialog opens at the current folder. Cancelling leaves the folder unchanged.
                 dialog.SelectedPath = InstallFolder;
-                if (dialog.ShowDialog() == InputK.DialogResult.OK)
+                if (dialog.ShowDialog() == WinForms.DialogResult.OK)
                 {
                     InstallFolder = dialog.SelectedPath;
                 }
