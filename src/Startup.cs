@@ -59,9 +59,9 @@ namespace Vellalia.eSankey.Installer.Bootstrap
                         if (process.Id != currentProcess.Id)
                         {
                             Win32.SetForegroundWindow(process.MainWindowHandle);
-                            // 1223 is the Win32 cancelled-by-user code; the engine quits from
-                            // inside the loop, so a second match only repeats the call.
-                            Engine.Quit(1223);
+                            // The engine quits from inside the loop, so a second match only
+                            // repeats the call.
+                            Engine.Quit(ResultCode.CANCELED);
                         }
                     }
                 }

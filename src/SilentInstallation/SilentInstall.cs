@@ -61,7 +61,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.SilentInstallation
             builder.For(SilentInstallState.Canceled)
                 .OnEnter(() =>
                 {
-                    m_Engine.FinalResult = 1223;
+                    m_Engine.FinalResult = ResultCode.CANCELED;
                 })
                 .OnEnter(Shutdown);
 
@@ -102,7 +102,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.SilentInstallation
             {
                 // An existing installation sets the same result code used for Canceled and then
                 // aborts through the blocked path.
-                FinalResult = 1223;
+                FinalResult = ResultCode.CANCELED;
                 m_StateMachine.Fire(SilentInstallTrigger.ReportBlocked);
             }
             else if (e.MsiResult.Succeeded)

@@ -79,9 +79,9 @@ namespace Vellalia.eSankey.Installer.Bootstrap.SilentInstallation
                 .For(SilentUninstallState.Canceled)
                 .OnEnter(() =>
                 {
-                    // 1223 is the Win32 "operation cancelled by user" code, reported as the bundle
-                    // exit code.
-                    m_Engine.FinalResult = 1223; // error code for "User Cancelled"
+                    // The Win32 "operation cancelled by user" code is reported as the bundle exit
+                    // code.
+                    m_Engine.FinalResult = ResultCode.CANCELED;
                 })
                 .OnEnter(Shutdown);
 
