@@ -40,7 +40,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.StateMachine
             BeginState = beginState;
         }
 
-        #region IConfigurationAction<SilentUninstallState,SilentUninstallTrigger>
+        #region IConfigurationAction<TState,TTrigger>
 
         public IConfigurationAction<TState, TTrigger> OnEnter(Action action, Func<bool> guard = null)
         {
@@ -71,7 +71,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.StateMachine
 
         #endregion
 
-        #region IWhenConfigurationAction<SilentUninstallState,SilentUninstallTrigger>
+        #region IWhenConfigurationAction<TState,TTrigger>
 
         public IWhenConfigurationAction<TState, TTrigger> Or(TTrigger trigger, TState state,
             Func<bool> guard = null)
