@@ -44,7 +44,7 @@ namespace Vellalia.eSankey.Installer.Bootstrap.Services
             return new MsiResult(
                 e.Status,
                 HResult.Succeeded(e.Status),
-                e.Restart is ApplyRestart.RestartRequired or ApplyRestart.RestartInitiated
+                shouldRestart
                     ? MsiResultType.SuccessRestartRequired
                     : MsiResultType.Success,
                 string.Empty,
