@@ -11,9 +11,8 @@ namespace Vellalia.eSankey.Installer.Bootstrap.ViewModels
     internal class InstallViewModel : ViewModelBase
     {
         /// <summary>
-        /// Raised the page manager's SwitchedContentPage event, which this view model subscribes to
-        /// in the constructor. The subscription is never removed, so the page manager keeps this
-        /// instance alive.
+        /// Its SwitchedContentPage event is subscribed to in the constructor. The subscription is
+        /// never removed, so the page manager keeps this instance alive.
         /// </summary>
         private readonly IPageManager m_PageManager;
         private UserControl m_ContentPage;
